@@ -510,7 +510,7 @@ namespace RoadKillerZ
         {
             // Only singleplayer pauses time, so only it needs time scale and the global listener
             // volume put back; SfxVolume 7 gives volume 0.7.
-            if (GameManager.gameType == GameManager.gameTypes.SINGLE)
+            if (GameManager.gameType == (int)GameManager.gameTypes.SINGLE)
             {
                 //if we are not in main menu
                 Time.timeScale = 1; 

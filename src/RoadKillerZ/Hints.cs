@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.VR;
 
@@ -67,8 +68,6 @@ namespace RoadKillerZ
 				}
 
 				for (int i = 0; i < vrHints.Length; i++) {
-					// Contains on an int array needs System.Linq, which is not imported in this
-					// file.
 					if (HintIndexes.Contains (i))
 						vrHints [i].gameObject.SetActive (true);
 				}

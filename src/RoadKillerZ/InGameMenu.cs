@@ -303,7 +303,7 @@ namespace RoadKillerZ
 		{
 			// In multiplayer the team is cleared before disconnecting, so leaving does not keep a
 			// team slot.
-			if (GameManager.gameType == GameManager.GameType.multiPlayer) {
+			if (GameManager.gameType == (int)GameManager.GameType.multiPlayer) {
 				PhotonNetwork.player.SetTeam (PunTeams.Team.none);
 				PhotonNetwork.Disconnect ();
 			}
@@ -348,7 +348,7 @@ namespace RoadKillerZ
 
 			// Only single player freezes time and silences audio; multiplayer keeps running behind
 			// the menu.
-			if (GameManager.gameType == GameManager.GameType.singlePlayer) {
+			if (GameManager.gameType == (int)GameManager.GameType.singlePlayer) {
 				Time.timeScale = 0f;
 				AudioListener.volume = 0f;
 			}
@@ -357,7 +357,7 @@ namespace RoadKillerZ
 		private void Resume()
 		{
 			isPausing = false;
-			if (GameManager.gameType == GameManager.GameType.singlePlayer) {
+			if (GameManager.gameType == (int)GameManager.GameType.singlePlayer) {
 				Time.timeScale = 1f;	
 				// The listener goes back to the sfx setting, which is stored times 10 in
 				// currentSettings.

@@ -5,6 +5,24 @@ namespace RoadKillerZ
 {
     public class NavigationHints : MonoBehaviour
     {
+        // Indexes into viveHints; 0 to 2 are the hints shown at start.
+        public enum ViveHand
+        {
+            LeftHandStationary = 3,
+            RightHandStationary = 5
+        }
+
+        public enum Steering
+        {
+            RightHandScroll = 7
+        }
+
+        public enum Weapon
+        {
+            TriggerOnly = 4,
+            LeftPad = 6
+        }
+
         public Transform[] viveHints;
         public Transform[] xboxHints;
         public Transform[] kbdHints;
