@@ -153,9 +153,16 @@ namespace Example
             if (EngineHost.QuitRequested) return s.AppendLine("(the game has quit)").ToString();
             foreach (GameMenu menu in UnityEngine.Object.FindObjectsOfType<GameMenu>()) Rows(menu, s);
             if (EngineHost.activeScene == "MainMenu")
-                s.AppendLine("zombies in the menu: " + UnityEngine.Object.FindObjectsOfType<Zombie>().Length
+            {
+                MenuSounds sounds = UnityEngine.Object.FindObjectOfType<MenuSounds>();
+                AudioSource music = sounds.musicContainer.GetComponent<AudioSource>();
+                s.AppendLine("music " + F(music.volume) + (music.isPlaying ? " playing" : " waiting") + " | effects "
+                    + string.Join(" ", sounds.sfxContainer.GetComponents<AudioSource>().Select(a => F(a.volume)))
+                    + " | garage " + F(GameObject.Find("Garage").GetComponent<AudioSource>().volume));
+                s.AppendLine("zombies in the menu: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Zombie>().Select(z => z.name + " at " + z.transform.position))
                     + string.Format(CultureInfo.InvariantCulture, " | screen {0}x{1} {2} | quality {3}", UnityEngine.Screen.width, UnityEngine.Screen.height,
                         UnityEngine.Screen.fullScreen ? "fullscreen" : "windowed", QualitySettings.names[QualitySettings.GetQualityLevel()]));
+            }
             else if (EngineHost.activeScene == "CarSelection") Match(s);
             return s.ToString();
         }

@@ -299,8 +299,8 @@ namespace RoadKillerZ
         void SelectMenuItem(int MenuItemIndex)
         {
             // Cases are row positions, so they act differently per menu: in the main menu 0 starts
-            // singleplayer, 2 opens settings, 3 quits; in a pause menu 0 resumes, 1 opens
-            // settings, 2 resumes and loads scene 0; in settings 2 and 6 go back.
+            // singleplayer, 1 multiplayer, 2 opens settings, 3 quits; in a pause menu 0 resumes, 1
+            // opens settings, 2 resumes and loads scene 0; in settings 2 and 6 go back.
             switch (MenuItemIndex)
             {
                 case 0:
@@ -320,6 +320,10 @@ namespace RoadKillerZ
                     if (!isMainMenu)
                     {
                         ShowSettings(0);
+                    }
+                    else if (!isSettingsMenuActive)
+                    {
+                        mgm.SetMultiplayer();
                     }
                     break;
                 case 2:

@@ -81,7 +81,7 @@ namespace RoadKillerZ
 						return;
 					}
 					
-					rocketLauncher.GetComponentInChildren<TextMesh> ().text = DisplayDigitText (Value);
+					rocketLauncher.GetComponentInChildren<TextMesh> (true).text = DisplayDigitText (Value);
 					break;
 				}
 

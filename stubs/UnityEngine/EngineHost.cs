@@ -167,8 +167,13 @@ namespace UnityEngine
         {
             MethodInfo method = Method(target.GetType(), message, args.Length);
             if (method == null) return null;
+            // As in the engine, a script's exception is logged and the frame goes on.
             try { return method.Invoke(target, args); }
-            catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
+            catch (TargetInvocationException e)
+            {
+                Log("exception: " + e.InnerException.GetType().Name + " in " + target.GetType().Name + "." + message + ": " + e.InnerException.Message);
+                return null;
+            }
         }
 
         internal static MethodInfo Method(Type type, string name, int parameterCount)
