@@ -183,10 +183,10 @@ namespace Example
             {
                 Hud hud = car.GetComponentInChildren<Hud>();
                 VehicleController vc = car.GetComponent<VehicleController>();
-                s.Append(car.name + ": health " + F(hud.hpFill.localScale.z * 100) + " (top bar " + F(hud.tophpFill.localScale.z / 0.215f) + ")");
+                s.Append(car.name + ": top bar " + F(hud.tophpFill.localScale.z / 0.215f));
                 if (car.GetComponent<VehicleNitro>())
-                    s.Append(" | nitro " + F(hud.nitroFill.localScale.z * 200) + " | kills " + hud.killsText.text + " deaths " + hud.deathsText.text
-                        + " zombies " + hud.zombieCountText.text + " rockets " + hud.rocketLauncher.GetComponentInChildren<TextMesh>(true).text
+                    s.Append(" | health " + F(hud.hpFill.localScale.z * 100) + " kills " + hud.killsText.text + " deaths " + hud.deathsText.text + " zombies " + hud.zombieCountText.text
+                        + " | nitro " + F(hud.nitroFill.localScale.z * 200) + " rockets " + hud.rocketLauncher.GetComponentInChildren<TextMesh>(true).text
                         + " | weapon " + (hud.machineGun.gameObject.activeSelf ? "gun" : "rockets"));
                 s.AppendLine(" | speed " + F(vc.speed) + " | steer " + F(vc.steerInput) + " throttle " + F(vc.throttleInput) + " brake " + F(vc.brakeInput)
                     + " handbrake " + F(vc.handbrakeInput) + (car.isDead ? " | DEAD" : "")
@@ -199,6 +199,7 @@ namespace Example
                     + (i.name.EndsWith("Value") ? "=" + i.GetComponent<Renderer>().sharedMaterial.name.Replace(" (Instance)", "") : ""))));
             string hints = string.Join(" ", UnityEngine.Object.FindObjectsOfType<MeshFilter>().Select(m => m.name)
                 .Concat(Scenes.ViveHintNames.Concat(new[] { "GamepadHint", "KeyboardHint" }).Where(h => GameObject.Find(h) != null)));
+            s.AppendLine("pickups: " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<Powerups>().Select(p => p.name + (p.GetComponent<BoxCollider>().enabled ? " shown" : " hidden"))));
             s.AppendLine("hints: " + (hints.Length > 0 ? hints : "none") + " | zombies " + UnityEngine.Object.FindObjectsOfType<Zombie>().Length
                 + " | skid trails " + UnityEngine.Object.FindObjectsOfType<UnityStandardAssets.Vehicles.Car.SkidTrail>().Length
                 + " | time scale " + F(Time.timeScale) + " | listener volume " + F(AudioListener.volume));

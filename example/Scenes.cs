@@ -106,7 +106,7 @@ namespace Example
             zombie.AddComponent<Zombie>();
             zombie.AddComponent<BoxCollider>().isTrigger = true;
             zombie.GetComponent<BoxCollider>().size = new Vector3(1, 2, 1);
-            zombie.AddComponent<Rigidbody>();
+            zombie.AddComponent<Rigidbody>().mass = 70;
             return zombie;
         }
 
@@ -166,7 +166,7 @@ namespace Example
             GameObject car = Make(name, null, at.x, at.y, at.z);
             car.transform.rotation = Quaternion.Euler(0, heading, 0);
             Transform t = car.transform;
-            car.AddComponent<Rigidbody>();
+            car.AddComponent<Rigidbody>().mass = 1500;
             car.AddComponent<BoxCollider>().size = new Vector3(2, 1.5f, 4);
             car.AddComponent<VehicleController>();
             car.AddComponent<VehicleDamage>();
