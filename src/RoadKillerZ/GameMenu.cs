@@ -180,6 +180,12 @@ namespace RoadKillerZ
                 }
                 else
                 {
+                    // Singleplayer pauses time and mutes the listener, as ResumeGame undoes.
+                    if (GameManager.gameType == (int)GameManager.gameTypes.SINGLE)
+                    {
+                        Time.timeScale = 0;
+                        AudioListener.volume = 0;
+                    }
                     ActivateMainMenu();
                 }
             }

@@ -59,6 +59,7 @@ namespace RoadKillerZ
 				
 				isPausing = true;
 			} else if (Input.GetAxisRaw("Cancel") == 0f) {
+				isPausing = false;
 				if (!mainMenu.gameObject.activeSelf)
 					return;
 				else if (vInput.controllerOne != null && !vInput.controllerOne.GetPress (EVRButtonId.k_EButton_ApplicationMenu))
