@@ -164,6 +164,11 @@ namespace Example
                         UnityEngine.Screen.fullScreen ? "fullscreen" : "windowed", QualitySettings.names[QualitySettings.GetQualityLevel()]));
             }
             else if (EngineHost.activeScene == "CarSelection") Match(s);
+            string hints = string.Join(" ", UnityEngine.Object.FindObjectsOfType<MeshFilter>().Select(m => m.name)
+                .Concat(Scenes.ViveHintNames.Concat(new[] { "GamepadHint", "KeyboardHint" }).Where(h => GameObject.Find(h) != null)));
+            s.AppendLine("hints: " + (hints.Length > 0 ? hints : "none"));
+            Camera view = UnityEngine.Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled);
+            if (view != null) s.AppendLine("active camera: " + view.name + " at " + view.transform.position);
             return s.ToString();
         }
 
@@ -197,14 +202,10 @@ namespace Example
                 s.AppendLine("pause menu: " + string.Join(" ", pause.menuItems.Where(i => i.gameObject.activeInHierarchy).Select(i =>
                     (i.GetComponent<Renderer>().material.GetColor("_EmissionColor") == Color.white * 1.2f ? "*" : "") + i.name
                     + (i.name.EndsWith("Value") ? "=" + i.GetComponent<Renderer>().sharedMaterial.name.Replace(" (Instance)", "") : ""))));
-            string hints = string.Join(" ", UnityEngine.Object.FindObjectsOfType<MeshFilter>().Select(m => m.name)
-                .Concat(Scenes.ViveHintNames.Concat(new[] { "GamepadHint", "KeyboardHint" }).Where(h => GameObject.Find(h) != null)));
             s.AppendLine("pickups: " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<Powerups>().Select(p => p.name + (p.GetComponent<BoxCollider>().enabled ? " shown" : " hidden"))));
-            s.AppendLine("hints: " + (hints.Length > 0 ? hints : "none") + " | zombies " + UnityEngine.Object.FindObjectsOfType<Zombie>().Length
+            s.AppendLine("zombies " + UnityEngine.Object.FindObjectsOfType<Zombie>().Length
                 + " | skid trails " + UnityEngine.Object.FindObjectsOfType<UnityStandardAssets.Vehicles.Car.SkidTrail>().Length
                 + " | time scale " + F(Time.timeScale) + " | listener volume " + F(AudioListener.volume));
-            Camera head = UnityEngine.Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled);
-            if (head != null) s.AppendLine("active camera: " + head.name + " at " + head.transform.position);
         }
     }
 }

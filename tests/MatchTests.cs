@@ -15,8 +15,9 @@ namespace Tests
         {
             Driver.Start(vr);
             PlayerPrefs.SetInt("InputMethod", inputMethod);
-            for (int i = 0; i < row; i++) Type("down");
-            Type("enter", "wait 10");
+            bool controller = vr && inputMethod != 3;
+            for (int i = 0; i < row; i++) Type(controller ? "pad 0 -1" : "down");
+            Type(controller ? "trigger 1" : "enter", "wait 10");
             return Car("Vehicle2");
         }
 

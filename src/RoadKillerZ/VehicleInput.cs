@@ -355,7 +355,7 @@ namespace RoadKillerZ
                     Vector3 u = hand.position - center.position;
                     Vector3 v = Vector3.Project(u, center.forward);
                     Vector3 hit = hand.position - v;
-                    float angle = Vector2.Angle(transform.InverseTransformDirection(center.position - hit), zero);
+                    float angle = Vector2.Angle(transform.InverseTransformDirection(hit - center.position), zero);
 
                     float calcAngle = 0f;
 
