@@ -31,6 +31,8 @@ namespace Example
             EngineHost.Reset();
             SteamVR_Controller.Reset();
             PhotonNetwork.player = new PhotonPlayer();
+            OpponentHealth = 100;
+            OpponentWheelAngle = 0;
             VRSettings.enabled = SteamVR.enabled = vr;
             EngineHost.SceneBuilder = Scenes.Build;
             EngineHost.BuildScenes = new[] { "MainMenu", "CarSelection" };
@@ -193,6 +195,8 @@ namespace Example
                     s.Append(" | health " + F(hud.hpFill.localScale.z * 100) + " kills " + hud.killsText.text + " deaths " + hud.deathsText.text + " zombies " + hud.zombieCountText.text
                         + " | nitro " + F(hud.nitroFill.localScale.z * 200) + " rockets " + hud.rocketLauncher.GetComponentInChildren<TextMesh>(true).text
                         + " | weapon " + (hud.machineGun.gameObject.activeSelf ? "gun" : "rockets"));
+                if (car.GetComponent<NetPlayer>())
+                    s.Append(" | front wheels " + F(car.GetComponent<NetPlayer>().wheelsParent.GetChild(0).localEulerAngles.y) + "°");
                 s.AppendLine(" | speed " + F(vc.speed) + " | steer " + F(vc.steerInput) + " throttle " + F(vc.throttleInput) + " brake " + F(vc.brakeInput)
                     + " handbrake " + F(vc.handbrakeInput) + (car.isDead ? " | DEAD" : "")
                     + (car.winLose.gameObject.activeSelf ? " | result: " + car.winLose.GetComponent<Renderer>().sharedMaterial.name : ""));
@@ -203,6 +207,8 @@ namespace Example
                     (i.GetComponent<Renderer>().material.GetColor("_EmissionColor") == Color.white * 1.2f ? "*" : "") + i.name
                     + (i.name.EndsWith("Value") ? "=" + i.GetComponent<Renderer>().sharedMaterial.name.Replace(" (Instance)", "") : ""))));
             s.AppendLine("pickups: " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<Powerups>().Select(p => p.name + (p.GetComponent<BoxCollider>().enabled ? " shown" : " hidden"))));
+            if (GameManager.gameType == 1)
+                s.AppendLine("photon: " + (PhotonNetwork.connected ? "connected" : "disconnected") + ", score " + PhotonNetwork.player.GetScore() + ", team " + PhotonNetwork.player.team);
             s.AppendLine("zombies " + UnityEngine.Object.FindObjectsOfType<Zombie>().Length
                 + " | skid trails " + UnityEngine.Object.FindObjectsOfType<UnityStandardAssets.Vehicles.Car.SkidTrail>().Length
                 + " | time scale " + F(Time.timeScale) + " | listener volume " + F(AudioListener.volume));

@@ -231,7 +231,9 @@ namespace Example
             }
 
             Transform center = Make("WheelCenter", t, -0.4f, 0.9f, 0.9f).transform;
+            // A remote copy's input is off: its owner drives it, and RPCs still reach it.
             VehicleInput input = car.AddComponent<VehicleInput>();
+            input.enabled = !online || mine;
             input.target = car.GetComponent<VehicleController>();
             input.center = center;
             input.leftHand = Make("LeftHand", center, -0.2f, 0, 0).transform;
