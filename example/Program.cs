@@ -46,8 +46,13 @@ namespace Example
             {
                 EngineHost.Frame();
                 if (frame == 1)
+                {
                     Console.WriteLine("mesh materials: " + string.Join(", ", materials.Select(m => m.name)) + " -> "
                         + string.Join(", ", UnityEngine.Object.FindObjectOfType<ObjectID>().GetComponent<Renderer>().materials.Select(m => m.shader.name + " " + m.GetColor("_ID_Color"))));
+                    Camera clone = cam.GetComponentsInChildren<Camera>()[1];
+                    Console.WriteLine("clone camera: " + clone.name + " under " + clone.transform.parent.name + ", " + clone.gameObject.hideFlags
+                        + ", replacement shader " + clone.replacementShader.name + " by " + clone.replacementTag);
+                }
                 Console.WriteLine("frame " + frame + ", camera at " + cam.transform.position + ":");
                 foreach (var layer in cam.GetComponent<OfflineRender>().LastFrame.layers)
                     Console.WriteLine("  layer " + layer.name + " " + layer.width + "x" + layer.height + " " + string.Join("", layer.channels)
@@ -55,6 +60,9 @@ namespace Example
                 Console.WriteLine("  _PrevView x offset " + Shader.GetGlobalMatrix("_PrevView")[0, 3].ToString("0.##") + ", view x offset " + cam.worldToCameraMatrix[0, 3].ToString("0.##"));
                 cam.transform.position += new Vector3(1, 0, 0);
             }
+            cam.GetComponent<OfflineRender>().enabled = false;
+            EngineHost.Frame();
+            Console.WriteLine("after Cleanup: cameras on the main camera's object and below: " + cam.GetComponentsInChildren<Camera>().Length);
             UnityEngine.Object.FindObjectOfType<ClearRenderTexture>().ClearMainCameraRenderTexture();
             Console.WriteLine("main camera target after ClearRenderTexture: " + (cam.targetTexture == null ? "none" : cam.targetTexture.name));
         }

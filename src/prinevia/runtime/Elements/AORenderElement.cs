@@ -137,7 +137,7 @@ namespace prinevia.runtime.Elements
 
             RenderTexture.active = currentRT;
 
-            var retval = SaveSimple(ctx, currentRT, 4, Name, null, FlipY);
+            var retval = SaveSimple(ctx, finalTexture, 4, Name, null, FlipY);
 
             // Textures hold native memory until they are destroyed, so both are freed before
             // returning.
