@@ -7,8 +7,6 @@ namespace RoadKillerZ
     /// </summary>
     public class Zombie : MonoBehaviour
     {
-        public float removeDelay = 2f;
-
         public void KillZombie(float Force, Vector3 Point)
         {
             // A dead zombie no longer blocks rays or takes hits while it flies off.
@@ -18,7 +16,8 @@ namespace RoadKillerZ
             if (rb)
                 rb.AddExplosionForce(Force, Point, 10f);
 
-            Destroy(gameObject, removeDelay);
+            // Removed two seconds later, once it has flown off.
+            Destroy(gameObject, 2f);
         }
     }
 }

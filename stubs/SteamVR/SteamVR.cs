@@ -23,7 +23,7 @@ public class SteamVR_Camera : MonoBehaviour { }
 
 public class SteamVR_TrackedObject : MonoBehaviour
 {
-    public enum EIndex { None = -1, Hmd = 0, Device1, Device2, Device3 }
+    public enum EIndex { None = -1, Hmd = 0, Device1, Device2 }
 
     public EIndex index = EIndex.None;
 }

@@ -90,7 +90,6 @@ namespace UnityEngine
                 s_fixedAccumulator -= Time.fixedDeltaTime;
                 Broadcast("FixedUpdate");
                 Physics.Step(Time.fixedDeltaTime);
-                Time.fixedTime += Time.fixedDeltaTime;
             }
             Time.deltaTime = dt;
             Time.time += dt;

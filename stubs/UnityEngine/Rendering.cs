@@ -8,7 +8,7 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-    public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, ARGBFloat }
+    public enum RenderTextureFormat { ARGB32, Depth }
 
     public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
@@ -248,7 +248,7 @@ namespace UnityEngine.Rendering
 {
     public enum CameraEvent { BeforeImageEffectsOpaque = 12, BeforeImageEffects = 18 }
 
-    public enum BuiltinRenderTextureType { CameraTarget = 2, Depth = 3 }
+    public enum BuiltinRenderTextureType { Depth = 3 }
 
     public struct RenderTargetIdentifier
     {

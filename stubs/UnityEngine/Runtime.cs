@@ -9,14 +9,14 @@ namespace UnityEngine
 {
     public static class Time
     {
-        public static float time, deltaTime, fixedTime;
+        public static float time, deltaTime;
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
 
-        internal static void Reset() { time = fixedTime = 0f; deltaTime = EngineHost.FrameTime; timeScale = 1f; }
+        internal static void Reset() { time = 0f; deltaTime = EngineHost.FrameTime; timeScale = 1f; }
     }
 
-    public enum KeyCode { None, Return, Escape, LeftAlt, RightAlt }
+    public enum KeyCode { None, Return, LeftAlt, RightAlt }
 
     public static class Input
     {
@@ -99,7 +99,6 @@ namespace UnityEngine
         float m_announceAt = -1f;
 
         public float volume = 1f;
-        public AudioClip clip;
 
         public bool isPlaying { get { return m_startAt >= 0f && Time.time >= m_startAt; } }
 
@@ -139,7 +138,6 @@ namespace UnityEngine
         readonly Dictionary<string, bool> m_bools = new Dictionary<string, bool>();
 
         public void SetBool(string name, bool value) { m_bools[name] = value; }
-        public bool GetBool(string name) { bool v; return m_bools.TryGetValue(name, out v) && v; }
     }
 
     public enum HideFlags { None = 0, HideAndDontSave = 61 }

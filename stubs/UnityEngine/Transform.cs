@@ -15,8 +15,6 @@ namespace UnityEngine
 
         public Transform root { get { return m_parent == null ? this : m_parent.root; } }
 
-        public int childCount { get { return m_children.Count; } }
-
         public Transform GetChild(int index) { return m_children[index]; }
 
         public Transform Find(string n) { return m_children.Find(c => c.name == n); }
@@ -58,8 +56,6 @@ namespace UnityEngine
             get { return m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
             set { m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
         }
-
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
 
