@@ -141,7 +141,7 @@ namespace Example
             if (VRSettings.enabled) NavigationHints(null);
         }
 
-        static Transform HudBars(Transform hud)
+        static void HudBars(Transform hud)
         {
             var h = hud.gameObject.GetComponent<Hud>();
             h.hpFill = Make("HealthFill", hud).transform;
@@ -154,7 +154,6 @@ namespace Example
             h.killsText = Text(hud, "Kills", 0, 0, true);
             h.deathsText = Text(hud, "Deaths", 0, 0, true);
             h.zombieCountText = Text(hud, "ZombieCount", 0, 0, true);
-            return hud;
         }
 
         static GameObject Particles(string name) { return EngineHost.Prefab(name); }
