@@ -46,7 +46,8 @@ namespace UnityEngine
             this.format = format;
         }
 
-        public void Release() { }
+        /// <summary>The contents are gone; the texture is made anew when next used.</summary>
+        public void Release() { m_pixels = new Color[width * height]; }
     }
 
     public class Texture2D : Texture
@@ -61,6 +62,7 @@ namespace UnityEngine
                     m_pixels[(destY + y) * width + destX + x] = src.m_pixels[((int)source.y + y) * src.width + (int)source.x + x];
         }
 
+        /// <summary>Pixels are kept in one place here, so there is nothing to upload.</summary>
         public void Apply() { }
         public Color[] GetPixels() { return (Color[])m_pixels.Clone(); }
         public void SetPixels(Color[] colors) { Array.Copy(colors, m_pixels, m_pixels.Length); }
