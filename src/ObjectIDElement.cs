@@ -41,6 +41,6 @@ public class ObjectIDElement : BaseRenderElement
 
 	public override void Cleanup()
 	{
-        UnityEngine.Object.Destroy(_cam);
+        UnityEngine.Object.Destroy(_cam.gameObject);
 	}
 }
