@@ -17,6 +17,8 @@ namespace Example
         public static readonly string[] MainMenuItems = { "Singleplayer", "Multiplayer", "Settings", "Quit" };
         public static readonly string[] PauseItems = { "Resume", "Settings", "Main Menu" };
         public static readonly string[] SettingsItems = { "Resolution", "Fullscreen", "Graphics Quality", "Input Method", "Music Volume", "SFX Volume", "Back" };
+        /// <summary>A pause menu's settings page holds the volumes, with Back on row 2.</summary>
+        public static readonly string[] PauseSettingsItems = { "Music Volume", "SFX Volume", "Back" };
         public static readonly string[] ViveHintNames = { "HintTrigger", "HintGrip", "HintPad", "LeftHandStationary", "TriggerOnly", "RightHandStationary", "LeftPad", "RightHandScroll" };
 
         public static void Build(string scene)
@@ -66,8 +68,8 @@ namespace Example
             GameMenu menu = Add<GameMenu>(null, name, 0, 0, 5);
             menu.isMainMenu = isMainMenu;
             menu.mainMenuItems = items;
-            menu.settingsMenuItems = SettingsItems;
-            menu.necesseryValues = new[] { 0, 1, 2, 3, 4, 5 };
+            menu.settingsMenuItems = isMainMenu ? SettingsItems : PauseSettingsItems;
+            menu.necesseryValues = isMainMenu ? new[] { 0, 1, 2, 3, 4, 5 } : new[] { 4, 5 };
             menu.mainMenuTemplate = Text(menu.transform, "MainTemplate", 0, 2, false);
             menu.settingsMenuTemplate = Text(menu.transform, "SettingsTemplate", -1, 2.5f, false);
             menu.valueTemplate = Text(menu.transform, "ValueTemplate", 2, 2.5f, false);
@@ -230,9 +232,7 @@ namespace Example
             }
 
             Transform center = Make("WheelCenter", t, -0.4f, 0.9f, 0.9f).transform;
-            // A remote copy's input is off: its owner drives it, and RPCs still reach it.
             VehicleInput input = car.AddComponent<VehicleInput>();
-            input.enabled = !online || mine;
             input.target = car.GetComponent<VehicleController>();
             input.center = center;
             input.leftHand = Make("LeftHand", center, -0.2f, 0, 0).transform;

@@ -71,7 +71,6 @@ namespace Tests
             Type("wait 110");
             Assert.Equal(1, Zombies());
             Assert.Contains("[sound: BulletHit", screen);
-            GameObject.Find("AIVehicle").transform.rotation = Quaternion.Euler(0, 90, 0);
             Assert.Contains("AIVehicle: top bar 9", Type("fire 60"));
         }
 
@@ -135,6 +134,11 @@ namespace Tests
             Type("fire 12", "wait 20");
             Assert.True(aiMuzzle.activeSelf);
             Assert.True(car.health < 100);
+            Transform ai = GameObject.Find("AIVehicle").transform;
+            ai.rotation = Quaternion.Euler(-90, 0, 0);
+            Type("wait 2");
+            Assert.False(aiMuzzle.activeSelf);
+            ai.rotation = Quaternion.Euler(0, 180, 0);
             Type("wait 60");
             Assert.Equal(0, GameObject.Find("AIVehicle").transform.GetComponentInChildren<RocketLauncher>().rocketCount);
             car.health = 0;
@@ -162,6 +166,14 @@ namespace Tests
             Type("wait 10");
             Assert.Equal(98 - 5, car.health);
             Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "WallHitFast");
+
+            car.transform.position = new Vector3(0, 0, 10);
+            Type("wait 1");
+            car.transform.position = new Vector3(-6, 0, 10);
+            car.transform.rotation = Quaternion.Euler(0, 90, 0);
+            car.GetComponent<Rigidbody>().velocity = new Vector3(-30, 0, 0);
+            Type("wait 10");
+            Assert.Equal(93 - 5, car.health);
         }
 
         [Fact]
@@ -261,6 +273,13 @@ namespace Tests
             Assert.Contains("nitro 0", screen);
             Assert.Contains("[sound: NitroFinish]", screen);
             Assert.False(car.GetComponent<VehicleNitro>().isNitroActive);
+
+            car.GetComponent<VehicleNitro>().mode = VehicleNitro.Mode.Impulse;
+            car.GetComponent<VehicleNitro>().total = 100;
+            car.transform.position = new Vector3(0, 0, -100);
+            car.GetComponent<Rigidbody>().velocity = Vector3.zero;
+            Type("nitro 20");
+            Assert.InRange(car.GetComponent<Rigidbody>().velocity.magnitude, 50f, 61f);
         }
 
         [Fact]

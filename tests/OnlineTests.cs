@@ -63,6 +63,10 @@ namespace Tests
             own.transform.position = new Vector3(0, 0, 20);
             Assert.Contains("zombies 10 | nitro 100 rockets 10", Type("wait 2"));
             Assert.Equal(10, PhotonNetwork.player.GetScore());
+            MyProperties remote = Car("Opponent");
+            remote.transform.position = new Vector3(0, 0, -6);
+            Type("wait 2");
+            Assert.Equal(0, remote.photonView.owner.GetScore());
         }
 
         [Fact]

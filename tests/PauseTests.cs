@@ -28,11 +28,15 @@ namespace Tests
         public void PauseRowsOpenSettingsAndLoadTheMainMenu()
         {
             StartMatch();
-            Assert.Contains("  > Resolution", Type("esc", "down", "enter"));
-            string screen = Type("esc");
-            Assert.Contains("  > Main Menu", screen);
-            Assert.DoesNotContain("Resolution", screen);
-            Assert.Contains("[scene loaded: MainMenu]", Type("enter"));
+            Assert.Contains("  > Music Volume: 6\n    SFX Volume: 7\n    Back\n", Type("esc", "down", "enter"));
+            string screen = Type("enter", "down", "enter");
+            Assert.Contains("  > SFX Volume: 7\n    Back\n", screen);
+            Assert.Equal(0f, Time.timeScale);
+            screen = Type("esc");
+            Assert.Contains("  > Settings", screen);
+            Assert.DoesNotContain("Volume", screen);
+            Assert.Contains("  > Settings", Type("enter", "down", "down", "enter"));
+            Assert.Contains("[scene loaded: MainMenu]", Type("down", "enter"));
             Assert.Equal(1f, Time.timeScale);
         }
 

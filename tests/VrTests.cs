@@ -41,6 +41,20 @@ namespace Tests
         }
 
         [Fact]
+        public void SteeringRestIsTakenInTheCarsSpace()
+        {
+            VehicleInput input = StartMatch(1, true).GetComponent<VehicleInput>();
+            Type("hand 0.2 0 0");
+            input.transform.rotation = Quaternion.Euler(0, 90, 0);
+            input.enabled = false;
+            input.enabled = true;
+            Type("hand 0 0 -0.2");
+            Assert.Equal(0f, input.target.steerInput, 3);
+            Type("hand 0 0.2 0");
+            Assert.Equal(-0.5f, input.target.steerInput, 2);
+        }
+
+        [Fact]
         public void SteeringPastHalfATurnIsDropped()
         {
             VehicleController vc = StartMatch(1, true).GetComponent<VehicleController>();
@@ -79,10 +93,14 @@ namespace Tests
         public void WithNoSteeringHandTheTouchpadDrives()
         {
             VehicleController vc = StartMatch(2, true).GetComponent<VehicleController>();
-            Pad(0.5f, -1);
-            Assert.Equal((-1f, 0.5f), (vc.throttleInput, vc.steerInput));
-            Pad(0, 1);
-            Assert.Equal(1f, vc.brakeInput);
+            Pad(0.5f, 1);
+            Assert.Equal((1f, 0.5f), (vc.throttleInput, vc.steerInput));
+            Type("pad 0 1 30");
+            Pad(0, -1);
+            Assert.Equal((0f, 1f), (vc.throttleInput, vc.brakeInput));
+            Type("pad 0 -1 60");
+            Assert.True(vc.speed < 0f);
+            Assert.Contains("[sound: NitroStart]", Type("grip 10"));
             Assert.Contains("[sound: GunSound]", Type("trigger2 1 12"));
         }
 
@@ -129,6 +147,10 @@ namespace Tests
         {
             Driver.Start(true);
             Assert.Contains("active camera: Camera (head) at (0.00, 1.50, -3.00)", Driver.Screen());
+            Transform template = GameObject.Find("MenuTemplate").transform;
+            template.rotation = Quaternion.Euler(0, 90, 0);
+            Object.FindObjectOfType<ResetVRCamera>().ResetCamera(0);
+            Assert.True((Object.FindObjectOfType<SteamVR_Camera>().transform.position - template.position).magnitude < 0.001f);
             MyProperties car = StartMatch(1, true);
             Assert.Equal(new[] { "Camera (head)" }, car.GetComponentsInChildren<Camera>().Where(c => c.enabled).Select(c => c.name));
             Assert.Equal(new[] { "Camera (head)" }, car.GetComponentsInChildren<AudioListener>().Where(c => c.enabled).Select(c => c.name));

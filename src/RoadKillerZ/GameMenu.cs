@@ -288,9 +288,9 @@ namespace RoadKillerZ
             }
             else
             {
-                // Leaving settings puts the cursor on main menu row 2, where the settings row sits
-                // in the main menu.
-                selectedMenuItemIndex = 2;
+                // Leaving settings puts the cursor back on the settings row: row 2 in the main menu,
+                // row 1 in a pause menu.
+                selectedMenuItemIndex = isMainMenu ? 2 : 1;
                 isSettingsMenuActive = false;
                 // Same-frame rebuild: the old settings rows are still alive, so HighLightMenuItem
                 // may see both sets until Destroy completes.
@@ -317,17 +317,17 @@ namespace RoadKillerZ
                             mgm.SetSingleplayer();
                         }
                     }
-                    else
+                    else if (!isSettingsMenuActive)
                     {
                         ResumeGame();
                     }
                     break;
                 case 1:
-                    if (!isMainMenu)
+                    if (!isMainMenu && !isSettingsMenuActive)
                     {
                         ShowSettings(0);
                     }
-                    else if (!isSettingsMenuActive)
+                    else if (isMainMenu && !isSettingsMenuActive)
                     {
                         mgm.SetMultiplayer();
                     }

@@ -102,6 +102,7 @@ namespace RoadKillerZ
 		public void HideAllHints()
 		{
 			keyboardHints.gameObject.SetActive (false);
+			xboxHints.gameObject.SetActive (false);
 
 			if (!VRSettings.enabled) {
 				return;

@@ -18,9 +18,9 @@ namespace RoadKillerZ
 		public int fireInterval = 10;
 
 		/// <summary>
-		/// Static, so every MachineGun instance shares one fire counter.
+		/// Each MachineGun counts its own calls to Shoot.
 		/// </summary>
-		private static int counter = 0;
+		private int counter = 0;
 		private RaycastHit hit;
 		private MyProperties myProps;
 		private AudioSource gunSound;
@@ -45,7 +45,7 @@ namespace RoadKillerZ
 				
 				VehicleController vc = hit.transform.root.GetComponent<VehicleController> ();
 				// Keeps firing only while the ray hits a vehicle that is still alive; anything
-				// else stops the gun.
+				// else, or nothing, stops the gun.
 				if (vc && !vc.GetComponent<MyProperties> ().isDead) {
 					Shoot ();
 
@@ -53,6 +53,8 @@ namespace RoadKillerZ
 					StopShooting ();
 				}
 
+			} else {
+				StopShooting ();
 			}
 		}
 

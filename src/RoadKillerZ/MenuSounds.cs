@@ -28,7 +28,8 @@ namespace RoadKillerZ
         {
             // Volumes are reread every physics step so menu changes are heard at once; steps 0 to
             // 10 become 0.0 to 1.0.
-            music.volume = PlayerPrefs.GetInt("MusicVolume") / 10.0f;
+            if (music != null)
+                music.volume = PlayerPrefs.GetInt("MusicVolume") / 10.0f;
 
             foreach (AudioSource effect in effects)
             {

@@ -44,7 +44,7 @@ namespace RoadKillerZ
             // Random.Range with ints excludes the upper bound, so any child point from 1 to
             // Length-1 may be chosen; with no children the range is empty and the index falls on
             // the spawner itself.
-            int randomNumber = Random.Range(1, spawnPoints.Length);
+            int randomNumber = Mathf.Min(Random.Range(1, spawnPoints.Length), spawnPoints.Length - 1);
             GameObject zombieInstance = Instantiate(zombie, spawnPoints[randomNumber].position, Quaternion.identity);
             zombieInstance.name = "Zombie " + number.ToString();
             zombieInstance.transform.parent = transform;

@@ -222,7 +222,7 @@ namespace RoadKillerZ
          }
          else if (!collision.gameObject.GetComponent<Rigidbody>()) //Hits wall
          {
-            health -= Mathf.RoundToInt(myself.speed / 20f);
+            health -= Mathf.RoundToInt(Mathf.Abs(myself.speed) / 20f);
             
             if (myself.speed <= 30f)
                Instantiate(wallHitParticlesSlow, collision.contacts[collisionPoint].point, Quaternion.identity);
@@ -275,9 +275,10 @@ namespace RoadKillerZ
                PhotonView victim = collider.gameObject.GetComponent<PhotonView>();
                PhotonView killer = GetComponent<PhotonView>();
 
-               // In multiplayer the score lives on the Photon player, so the local field is
-               // overwritten from it and stays in step with other clients.
-               killer.owner.AddScore(1);
+               // In multiplayer the score lives on the Photon player: only the owner's copy adds the
+               // point, and every copy overwrites the local field from it to stay in step.
+               if (killer.isMine)
+                  killer.owner.AddScore(1);
                score = killer.owner.GetScore();
 
                CheckScore(killer);
@@ -393,8 +394,10 @@ namespace RoadKillerZ
          if (rocket)
             rocket.rocketCount = 0;
          
-         // Score and rockets restart from zero after each death.
+         // Score and rockets restart from zero after each death, online on the Photon player too.
          score = 0;
+         if (GameManager.gameType == 1 && photonView.isMine)
+            photonView.owner.SetScore(0);
       }
    }
 }

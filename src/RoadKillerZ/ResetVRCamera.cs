@@ -8,15 +8,16 @@ namespace RoadKillerZ
       private Transform template;
       
       /// <summary>
-      /// Resets rotation first so the measured head offset is in unrotated space before the rig is
-      /// turned to the template. TemplateIndex must be a valid index into templateTransforms.
+      /// Resets rotation first so the measured head offset is in unrotated space; the offset is
+      /// then turned with the rig to the template. TemplateIndex must be a valid index into
+      /// templateTransforms.
       /// </summary>
       public void ResetCamera(int TemplateIndex)
       {
          transform.rotation = Quaternion.identity;
          template = templateTransforms[TemplateIndex];
          Vector3 offset = GetComponentInChildren<SteamVR_Camera>().transform.position - transform.position;
-         transform.position = template.position - offset;
+         transform.position = template.position - template.rotation * offset;
          transform.rotation = template.rotation;
       }
    }

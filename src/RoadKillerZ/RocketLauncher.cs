@@ -54,8 +54,8 @@ namespace RoadKillerZ
          if (GetComponentInParent<MyProperties>().health <= 0 || isShooting || projectilePrefab == null)
             return;
 
-         // An empty click plays at most once per second. Without a noMissile clip the call falls
-         // through and still fires, driving rocketCount negative.
+         // An empty click plays at most once per second. Without a noMissile clip the call
+         // returns silently.
          if (rocketCount <= 0 && noMissile) //No ammo
          {
             if (isNoMissilePlaying) return; //to prevent noise overlap
@@ -64,6 +64,7 @@ namespace RoadKillerZ
             Invoke("ResetNoMissileSound", 1f);
             return;
          }
+         if (rocketCount <= 0) return;
 
          GetComponent<Animator>().SetBool("isShooting", true);
          // The rocket is spawned as a child so Projectile can read the shooter's root before

@@ -84,8 +84,6 @@ namespace RoadKillerZ
             // Set the Input Type
             currentInputType = (input == 3 ? InputType.Standard : InputType.Vive);
 
-            // Leaving early for the no-steering-hand case skips target, vn and hints setup below,
-            // so those stay unassigned in that mode.
             if (currentInputType == InputType.Vive)
             {
                 // Set the steering hand based off the user's preference
@@ -102,11 +100,11 @@ namespace RoadKillerZ
                 else
                 {
                     currentSteeringHand = SteeringHand.None;
-                    return;
                 }
 
-                // Find default rotation of the car
-                zero = hand.position - center.position;
+                // Find default rotation of the car, in the car's space as the hand is measured
+                if (currentSteeringHand != SteeringHand.None)
+                    zero = transform.InverseTransformDirection(hand.position - center.position);
             }
 
             // Find the vehicle input of the vehicle (if not already given).
@@ -119,6 +117,7 @@ namespace RoadKillerZ
 
             // Set the transform of the navigation hints to the right position
             hints = FindObjectOfType<NavigationHints>();
+            if (!hints) return;
             // Parenting the hints to this vehicle makes them move with it; the offset depends on
             // which vehicle model the name prefix shows.
             hints.transform.parent = transform;
@@ -190,8 +189,8 @@ namespace RoadKillerZ
 
             // Change the current weapon
             // Vive
-            if (Input.GetAxis(changeAxis) > 0.5f ||
-                (shootingController != null && Mathf.Abs(shootingController.GetAxis(EVRButtonId.k_EButton_Axis0).x) > 0.2f))
+            if ((GameManager.gameType == (int)GlobalName.GameType.SinglePlayer || photonView.isMine) && (Input.GetAxis(changeAxis) > 0.5f ||
+                (shootingController != null && Mathf.Abs(shootingController.GetAxis(EVRButtonId.k_EButton_Axis0).x) > 0.2f)))
             {
                 if (!changingWeapon)
                 {
@@ -307,20 +306,23 @@ namespace RoadKillerZ
                     if (controllerOne.GetPress(SteamVR_Controller.ButtonMask.Touchpad))
                     {
                         // Forwards
-                        if (controllerOne.GetAxis(EVRButtonId.k_EButton_Axis0).y < 0)
+                        if (controllerOne.GetAxis(EVRButtonId.k_EButton_Axis0).y > 0)
                         {
-                            // A touchpad pushed down reads negative y, so this throttle value is
-                            // negative.
+                            // A touchpad pushed up reads positive y, so this throttle value is
+                            // positive.
                             throttleSet = controllerOne.GetAxis(EVRButtonId.k_EButton_Axis0).y;
                         }
                     }
 
                     if (controllerOne.GetPress(SteamVR_Controller.ButtonMask.Touchpad))
                     {
-                        // Backwards
-                        if (controllerOne.GetAxis(EVRButtonId.k_EButton_Axis0).y > 0)
+                        // Backwards: brakes while moving forward, then reverses
+                        if (controllerOne.GetAxis(EVRButtonId.k_EButton_Axis0).y < 0)
                         {
-                            brakeSet = Mathf.Abs(controllerOne.GetAxis(EVRButtonId.k_EButton_Axis0).y);
+                            if (target.speed > minVel)
+                                brakeSet = Mathf.Abs(controllerOne.GetAxis(EVRButtonId.k_EButton_Axis0).y);
+                            else
+                                throttleSet = controllerOne.GetAxis(EVRButtonId.k_EButton_Axis0).y;
                         }
                     }
 

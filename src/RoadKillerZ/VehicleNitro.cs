@@ -37,13 +37,14 @@ namespace RoadKillerZ
 
         void FixedUpdate()
         {
-            // Impulse adds value as a velocity change every step, not once; Acceleration ignores
-            // mass. maxVelocity is never read here.
+            // Impulse adds value as a velocity change every step, not once, while the speed is
+            // below maxVelocity; Acceleration ignores mass.
             if (isNitroActive && total > 0)
             {
                 if (mode == Mode.Impulse)
                 {
-                    m_rigidbody.AddRelativeForce(Vector3.forward * value, ForceMode.VelocityChange);
+                    if (m_rigidbody.velocity.magnitude < maxVelocity)
+                        m_rigidbody.AddRelativeForce(Vector3.forward * value, ForceMode.VelocityChange);
                 }
                 else if (mode == Mode.Acceleration)
                 {

@@ -44,6 +44,7 @@ public class PhotonPlayer
 
     public void AddScore(int scoreToAdd) { m_score += scoreToAdd; }
     public int GetScore() { return m_score; }
+    public void SetScore(int newScore) { m_score = newScore; }
     public void SetTeam(PunTeams.Team team) { this.team = team; }
 }
 
