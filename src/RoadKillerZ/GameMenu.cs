@@ -497,7 +497,7 @@ namespace RoadKillerZ
                 }
                 else
                 {
-                    return SelectedItemindex += 1;
+                    return SelectedItemindex + 1;
                 }
             }
             else
@@ -508,7 +508,7 @@ namespace RoadKillerZ
                 }
                 else
                 {
-                    return SelectedItemindex -= 1;
+                    return SelectedItemindex - 1;
                 }
             }
         } 

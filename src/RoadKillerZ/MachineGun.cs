@@ -24,7 +24,6 @@ namespace RoadKillerZ
 		private RaycastHit hit;
 		private MyProperties myProps;
 		private AudioSource gunSound;
-		private bool isShooting = false;
 
 		// Use this for initialization
 		private void OnEnable ()

@@ -197,7 +197,7 @@ namespace RoadKillerZ
          // least one contact.
          int collisionPoint = collision.contacts.Length / 2; //to reduce glitchiness
 
-         if (collision.gameObject.GetComponent<VehicleController>()) //If collided with a vehicle!
+         if (vehicle) //If collided with a vehicle!
          {
             MyProperties opponentProps = vehicle.GetComponent<MyProperties>();
 

@@ -69,7 +69,7 @@ namespace RoadKillerZ
          GetComponent<Animator>().SetBool("isShooting", true);
          // The rocket is spawned as a child so Projectile can read the shooter's root before
          // detaching.
-         GameObject projectile = (GameObject)Instantiate(projectilePrefab, spawnPoint.position, Quaternion.identity, transform);
+         Instantiate(projectilePrefab, spawnPoint.position, Quaternion.identity, transform);
          AudioSource.PlayClipAtPoint(launchSound, spawnPoint.position);
          muzzleFire.SetActive(true);
          isShooting = true;
