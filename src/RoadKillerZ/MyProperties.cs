@@ -60,7 +60,7 @@ namespace RoadKillerZ
             // each client hears and sees through a single rig.
             if (VRSettings.enabled)
             {
-               if (GameManager.gameType == 0)
+               if (GameManager.gameType == (int)GlobalName.GameType.SinglePlayer)
                {
                   foreach (Camera cam in cameras) if (cam.tag != "StandardCamera") cam.enabled = true;
                   foreach (AudioListener listener in audioListeners) if (listener.tag != "StandardCamera") listener.enabled = true;
@@ -76,7 +76,7 @@ namespace RoadKillerZ
             }
             else
             {
-               if (GameManager.gameType == 0)
+               if (GameManager.gameType == (int)GlobalName.GameType.SinglePlayer)
                {
                   foreach (Camera cam in cameras) if (cam.tag == "StandardCamera") cam.enabled = true;
                   foreach (AudioListener listener in audioListeners) if (listener.tag == "StandardCamera") listener.enabled = true;
@@ -265,12 +265,12 @@ namespace RoadKillerZ
          
          if (collider.GetComponent<Zombie>())
          {
-            if(GameManager.gameType == 0) //SP
+            if(GameManager.gameType == (int)GlobalName.GameType.SinglePlayer)
             {
                score++;
                CheckScore();
             }
-            else if(GameManager.gameType == 1) //MP
+            else if(GameManager.gameType == (int)GlobalName.GameType.Online)
             {
                PhotonView victim = collider.gameObject.GetComponent<PhotonView>();
                PhotonView killer = GetComponent<PhotonView>();
@@ -317,7 +317,7 @@ namespace RoadKillerZ
 
          VehicleController[] vehicles = FindObjectsOfType<VehicleController>();
 
-         if (GameManager.gameType == 0) //SP
+         if (GameManager.gameType == (int)GlobalName.GameType.SinglePlayer)
          {
             foreach (VehicleController vehicle in vehicles)
             {
@@ -328,7 +328,7 @@ namespace RoadKillerZ
                }
             }
          }
-         else if (GameManager.gameType == 1) //MP
+         else if (GameManager.gameType == (int)GlobalName.GameType.Online)
          {
             // If this is the only vehicle in the room, there is no win to check.
             if (vehicles.Length == 1) return;
@@ -365,7 +365,7 @@ namespace RoadKillerZ
 
       private void GoToMainMenu()
       {
-         if (GameManager.gameType == 1)
+         if (GameManager.gameType == (int)GlobalName.GameType.Online)
          {
             //Reset team for next match
             PhotonNetwork.player.SetTeam(PunTeams.Team.none);
@@ -396,7 +396,7 @@ namespace RoadKillerZ
          
          // Score and rockets restart from zero after each death, online on the Photon player too.
          score = 0;
-         if (GameManager.gameType == 1 && photonView.isMine)
+         if (GameManager.gameType == (int)GlobalName.GameType.Online && photonView.isMine)
             photonView.owner.SetScore(0);
       }
    }
