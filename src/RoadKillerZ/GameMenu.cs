@@ -483,32 +483,32 @@ namespace RoadKillerZ
         /// </summary>
         /// <param name="IsNext"></param>
         /// <param name="Menu"></param>
-        /// <param name="SelectedItemindex"></param>
+        /// <param name="SelectedItemIndex"></param>
         /// <returns></returns>
-        int ItemIndex(bool IsNext, string[] Menu, int SelectedItemindex)
+        int ItemIndex(bool IsNext, string[] Menu, int SelectedItemIndex)
         {
             // Wraps around at both ends: for a 4-item menu, next from 3 gives 0 and previous from
             // 0 gives 3.
             if (IsNext)
             {
-                if (SelectedItemindex == Menu.Length - 1)
+                if (SelectedItemIndex == Menu.Length - 1)
                 {
                     return 0;
                 }
                 else
                 {
-                    return SelectedItemindex + 1;
+                    return SelectedItemIndex + 1;
                 }
             }
             else
             {
-                if (SelectedItemindex == 0)
+                if (SelectedItemIndex == 0)
                 {
                     return Menu.Length - 1;
                 }
                 else
                 {
-                    return SelectedItemindex - 1;
+                    return SelectedItemIndex - 1;
                 }
             }
         } 
@@ -540,10 +540,10 @@ namespace RoadKillerZ
             // CurrentSettings order is resolution, fullscreen, quality, input, music, SFX; indexes
             // 0 to 5 below depend on it.
             int resIndex = mgm.CurrentSettings[0];
-            int ind = mgm.resolutions.Length - 1;
+            int max = mgm.resolutions.Length - 1;
 
             // Stops at the ends instead of wrapping, unlike row navigation.
-            if (IsNext && resIndex < ind)
+            if (IsNext && resIndex < max)
             {
                 mgm.SetResolution(++resIndex);
             }

@@ -191,7 +191,7 @@ namespace RoadKillerZ
          //VC, VAI, RC
          VehicleController vehicle = collision.gameObject.GetComponent<VehicleController>();
          float speedDiff = 0f; 
-         float dotProduct = 0f;
+         float headingDifference = 0f;
          float damagemod = 0f;
          // The middle contact is used for the effect position. This assumes the collision has at
          // least one contact.
@@ -203,15 +203,15 @@ namespace RoadKillerZ
 
             Instantiate(vehicleHitParticles, collision.contacts[collisionPoint].point, Quaternion.identity);
 
-            // Only the slower vehicle takes ram damage scaled by the rammer's strength. dotProduct
-            // ranges from 0 (same heading) to 2 (opposite), so a same-direction hit counts double
-            // compared with head-on. Example: strength 1, speedDiff 40, same heading gives
-            // 1*2*40*0.1 = 8 damage.
+            // Only the slower vehicle takes ram damage scaled by the rammer's strength.
+            // headingDifference ranges from 0 (same heading) to 2 (opposite), so a same-direction
+            // hit counts double compared with head-on. Example: strength 1, speedDiff 40, same
+            // heading gives 1*2*40*0.1 = 8 damage.
             if (vehicle.speed > myself.speed)
             {
                speedDiff = vehicle.speed - myself.speed;
-               dotProduct = (vehicle.transform.forward - transform.forward).magnitude; //to find angle in magnitude
-               damagemod = opponentProps.strength * (2f - dotProduct) * speedDiff * 0.1f;
+               headingDifference = (vehicle.transform.forward - transform.forward).magnitude; //to find angle in magnitude
+               damagemod = opponentProps.strength * (2f - headingDifference) * speedDiff * 0.1f;
                
                health -= Mathf.RoundToInt(damagemod);
 
@@ -249,11 +249,11 @@ namespace RoadKillerZ
          }
       }
 
-      private void CheckScore(PhotonView Object)
+      private void CheckScore(PhotonView Killer)
       {
          if (score % 10 == 0)
          {
-            RocketLauncher rocket = Object.GetComponentInChildren<RocketLauncher>();
+            RocketLauncher rocket = Killer.GetComponentInChildren<RocketLauncher>();
             if (rocket)
                rocket.RefillAmmo(10);
          }
@@ -272,7 +272,6 @@ namespace RoadKillerZ
             }
             else if(GameManager.gameType == (int)GlobalName.GameType.Online)
             {
-               PhotonView victim = collider.gameObject.GetComponent<PhotonView>();
                PhotonView killer = GetComponent<PhotonView>();
 
                // In multiplayer the score lives on the Photon player: only the owner's copy adds the
@@ -385,7 +384,7 @@ namespace RoadKillerZ
          flipCounter = 0;
          // The spawn point is the scene object named after teamName, lifted 0.2 so the car does
          // not start inside the ground.
-         transform.position = GameObject.Find(teamName).transform.position + Vector3.up * .2f; //put in strapon area
+         transform.position = GameObject.Find(teamName).transform.position + Vector3.up * .2f;
          transform.rotation = Quaternion.identity;
          transform.root.GetComponent<VehicleDamage>().Repair();
          

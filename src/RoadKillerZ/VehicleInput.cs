@@ -394,16 +394,16 @@ namespace RoadKillerZ
 
                     // Angle 0..180 divided by ±180 gives -1..1; e.g. 90 degrees for a left hand
                     // above gives 0.5.
-                    float SteeringValue = angle / calcAngle;
+                    float steeringValue = angle / calcAngle;
                     // Jumping from beyond +0.5 to below -0.5, or the reverse, means the wheel went
                     // past 180 degrees; that frame is dropped so steering never flips, and the
                     // inputs below stay unchanged.
-                    if (oldSteering > 0.5f && SteeringValue < -0.5f || oldSteering < -0.5f && SteeringValue > 0.5f)
+                    if (oldSteering > 0.5f && steeringValue < -0.5f || oldSteering < -0.5f && steeringValue > 0.5f)
                     {
                         return;
                     }
-                    steerSet = SteeringValue;
-                    oldSteering = SteeringValue;
+                    steerSet = steeringValue;
+                    oldSteering = steeringValue;
                 }
 
                 // Shooting
