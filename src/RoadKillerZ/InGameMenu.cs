@@ -62,10 +62,6 @@ namespace RoadKillerZ
 				isPausing = false;
 				if (!mainMenu.gameObject.activeSelf)
 					return;
-				else if (vInput.controllerOne != null && !vInput.controllerOne.GetPress (EVRButtonId.k_EButton_ApplicationMenu))
-					isPausing = false;
-				else
-					isPausing = false;
 			}
 				
 			// Submit only acts while the menu is shown; isHidingMenu blocks the press that closed
@@ -79,11 +75,7 @@ namespace RoadKillerZ
 			} else if (Input.GetAxisRaw ("Submit") == 0f) {
 				if (!mainMenu.gameObject.activeSelf)
 					return;
-				else if (vInput.controllerOne != null && vInput.controllerOne.GetAxis (EVRButtonId.k_EButton_Axis1).x == 0f) {
-					isHidingMenu = false;
-				} else {
-					isHidingMenu = false;
-				}
+				isHidingMenu = false;
 			}
 
 			if (!mainMenu.gameObject.activeSelf)

@@ -53,7 +53,7 @@ namespace RoadKillerZ
 			}
 
 			//input from keyboard or Xbox controller (or HTC VIVE touchpad as fallback control)
-			if (shouldNotIncludeVrController || (!shouldNotIncludeVrController && controllerOne == null)) {
+			if (shouldNotIncludeVrController || controllerOne == null) {
 				if (Input.GetAxisRaw ("Vertical") < -0.5f) {
 					// Returning here skips the rest of Update for this frame, including the
 					// Horizontal, Submit and Cancel checks.
